@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using Drarivan.Loader.Net;
 using Xunit;
 
@@ -128,6 +129,22 @@ namespace Drarivan.BarcodeXpressSdk.Tests
                 barcodeXpress.Licensing.SetSolutionName("BarcodeXpress tests");
                 Assert.Throws<InvalidLicenseException>(() => barcodeXpress.Licensing.SetOEMLicenseKey("OEM-1234-5678"));
                 Assert.Throws<InvalidLicenseException>(() => barcodeXpress.Licensing.SetSolutionKey(1, 2, 3, 4));
+            }
+        }
+
+        [Fact]
+        public void TheWorkerRefusesAnalysisUntilReaderSwitchesToEvaluation()
+        {
+            using (BarcodeXpress barcodeXpress = new BarcodeXpress())
+            {
+                // The worker's own analyze call, as WorkerImports maps it.
+                Type imports = typeof(BarcodeXpress).Assembly.GetType("Drarivan.BarcodeXpressSdk.WorkerImports");
+                Delegate analyze = (Delegate)imports.GetField("WorkerAnalyzeBarcode", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                object barcodeId = typeof(BarcodeXpress).GetField("BarcodeId", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(barcodeXpress);
+
+                Assert.Equal(9304, analyze.DynamicInvoke(barcodeId, IntPtr.Zero, 0));
+                Assert.Throws<InvalidParameterException>(() => barcodeXpress.reader.Analyze(IntPtr.Zero));
+                Assert.Equal(9001, analyze.DynamicInvoke(barcodeId, IntPtr.Zero, 0));
             }
         }
     }
