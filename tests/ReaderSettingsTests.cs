@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.IO;
+using System.Text;
 using Xunit;
 
 namespace Drarivan.BarcodeXpressSdk.Tests
@@ -11,6 +12,32 @@ namespace Drarivan.BarcodeXpressSdk.Tests
             using (FileStream stream = File.OpenRead(TestImages.PathOf(file)))
             {
                 return barcodeXpress.reader.Analyze(stream);
+            }
+        }
+
+        [Fact]
+        public void AResultCarriesWhatTheWorkerReportsInReadingOrder()
+        {
+            using (BarcodeXpress barcodeXpress = new BarcodeXpress())
+            {
+                Result[] results = Read(barcodeXpress);
+                Assert.Equal(TestImages.QRValue, results[0].BarcodeValue);
+                Result code128 = results[1];
+                Assert.Equal("CODE-128", code128.BarcodeName);
+                Assert.Equal(TestImages.Code128Value.Length, code128.Length);
+                Assert.Equal(TestImages.Code128Value.ToCharArray(), code128.BarcodeData);
+                Assert.Equal(Encoding.ASCII.GetBytes(TestImages.Code128Value), code128.BarcodeDataAsByte);
+                Assert.Equal(new Point(code128.Area.Right, code128.Area.Bottom), code128.Point3);
+                Assert.True(code128.ValidCheckSum);
+                Assert.Equal(0, code128.NumberCheckSumChars);
+                Assert.Empty(code128.ModeTransitions);
+                Assert.Equal(0, code128.Info2D.Rows);
+
+                Result[] retail = Read(barcodeXpress, "retail-1bit.png");
+                Assert.Equal(BarcodeType.EAN13Barcode, retail[0].BarcodeType);
+                Assert.Equal("5901234123457", retail[0].BarcodeValue);
+                Assert.Equal(1, retail[0].NumberCheckSumChars);
+                Assert.Equal(BarcodeType.EAN128Barcode, retail[1].BarcodeType);
             }
         }
 
