@@ -32,6 +32,7 @@ namespace Drarivan.Loader.Net
     {
         private IntPtr libraryHandle = IntPtr.Zero;
         private string extractionNameAndPath = "";
+        private string extractionFolder;
 
         public string DefaultSSMPath { get; set; }
 
@@ -43,7 +44,9 @@ namespace Drarivan.Loader.Net
             }
             else
             {
-                extractionNameAndPath = Path.Combine(Path.GetTempPath(), guid, workerName);
+                // A new folder that only this user can write: no one else can place or swap the file there.
+                extractionFolder = Directory.CreateTempSubdirectory(guid).FullName;
+                extractionNameAndPath = Path.Combine(extractionFolder, workerName);
                 ExtractResource(resourceName);
             }
             if (!File.Exists(extractionNameAndPath))
@@ -82,6 +85,11 @@ namespace Drarivan.Loader.Net
                 NativeLibrary.Free(libraryHandle);
                 libraryHandle = IntPtr.Zero;
             }
+            if (extractionFolder != null && Directory.Exists(extractionFolder))
+            {
+                Directory.Delete(extractionFolder, true);
+            }
+            extractionFolder = null;
         }
 
         public string GetExtractionNameAndPath()
@@ -98,7 +106,7 @@ namespace Drarivan.Loader.Net
                     throw new WorkerLoaderException("The worker resource was not found: " + resourceName);
                 }
                 Directory.CreateDirectory(Path.GetDirectoryName(extractionNameAndPath));
-                // Write beside it, then rename: a copy that another process has loaded stays intact.
+                // Write beside it, then rename: the worker file is there only once it is whole.
                 string partPath = extractionNameAndPath + "." + Path.GetRandomFileName();
                 using (FileStream file = File.Create(partPath))
                 {

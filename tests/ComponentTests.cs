@@ -14,10 +14,17 @@ namespace Drarivan.BarcodeXpressSdk.Tests
         [Fact]
         public void StartsTheEmbeddedWorkerAndTheWorkerOfAFolder()
         {
+            string extractionFolder;
             using (BarcodeXpress fromResource = new BarcodeXpress())
             {
                 Assert.Equal(EvaluationMode.Timeout, fromResource.Licensing.EvaluationMode);
+                // The embedded worker is written to a new folder that only this user can open.
+                Type imports = typeof(BarcodeXpress).Assembly.GetType("Drarivan.BarcodeXpressSdk.WorkerImports");
+                object loader = imports.GetField("workerLoader", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                extractionFolder = Path.GetDirectoryName((string)loader.GetType().GetMethod("GetExtractionNameAndPath").Invoke(loader, null));
+                Assert.Equal(UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute, File.GetUnixFileMode(extractionFolder));
             }
+            Assert.False(Directory.Exists(extractionFolder));
             using (BarcodeXpress fromFolder = new BarcodeXpress(Path.Combine(AppContext.BaseDirectory, "worker")))
             {
                 Assert.Equal(EvaluationMode.Timeout, fromFolder.Licensing.EvaluationMode);
