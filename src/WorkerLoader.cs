@@ -105,14 +105,10 @@ namespace Drarivan.Loader.Net
                 {
                     throw new WorkerLoaderException("The worker resource was not found: " + resourceName);
                 }
-                Directory.CreateDirectory(Path.GetDirectoryName(extractionNameAndPath));
-                // Write beside it, then rename: the worker file is there only once it is whole.
-                string partPath = extractionNameAndPath + "." + Path.GetRandomFileName();
-                using (FileStream file = File.Create(partPath))
+                using (FileStream file = File.Create(extractionNameAndPath))
                 {
                     resource.CopyTo(file);
                 }
-                File.Move(partPath, extractionNameAndPath, true);
             }
         }
     }
