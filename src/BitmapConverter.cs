@@ -126,7 +126,7 @@ namespace Drarivan.BarcodeXpressSdk
                 int blackPos = fragends[k++];
                 for (; ; )
                 {
-                    setWhileBits(bits, bitsOffset, whitePos, blackPos);
+                    SetWhiteBits(bits, bitsOffset, whitePos, blackPos);
                     if (blackPos >= width)
                         break;
                     whitePos = fragends[k++];
@@ -139,7 +139,7 @@ namespace Drarivan.BarcodeXpressSdk
             return bits;
         }
 
-        internal static void setWhileBits(byte[] packedBits, int offset, Int32 whitePos, Int32 blackPos)
+        internal static void SetWhiteBits(byte[] packedBits, int offset, Int32 whitePos, Int32 blackPos)
         {
             int ix = whitePos >> 3;
             int bx = whitePos % 8;

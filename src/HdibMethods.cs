@@ -137,11 +137,11 @@ namespace Drarivan.HdibMethods
         public static TResult ApplyTo<TResult>(ApplyFunc<IntPtr, TResult> op, object target)
         {
             Type imageType = target.GetType();
-            string imageTypeType = imageType.ToString();
+            string imageTypeName = imageType.ToString();
 
             // Verify that we were sent valid type.
-            if (!(imageTypeType.StartsWith("Drarivan.")
-                || imageTypeType.StartsWith("ImageGear.")))
+            if (!(imageTypeName.StartsWith("Drarivan.")
+                || imageTypeName.StartsWith("ImageGear.")))
             {
                 throw new ArgumentException("The image object is not a supported type.");
             }

@@ -72,7 +72,7 @@ namespace Drarivan.BarcodeXpressSdk
 
 		private const String barcodeGuid = "{D8B7C7DD-63B6-4783-A121-2A5E7F05D5B6}";
 		private static WorkerLoader workerLoader;
-		private static int _Instance = 0;
+		private static int instanceCount = 0;
 		private static bool workerDllLoaded = false;
 
 		internal delegate bool DesignRunProc(IntPtr workspaceID);
@@ -910,7 +910,7 @@ namespace Drarivan.BarcodeXpressSdk
 		{
 			lock (typeof(WorkerImports))
 			{
-				Interlocked.Increment(ref _Instance);
+				Interlocked.Increment(ref instanceCount);
 				try
 				{
 					if (workerDllLoaded == false)
@@ -936,7 +936,7 @@ namespace Drarivan.BarcodeXpressSdk
 				}
 				catch (WorkerLoaderException wle)
 				{
-					Interlocked.Decrement(ref _Instance);
+					Interlocked.Decrement(ref instanceCount);
 					if (System.IO.File.Exists(workerLoader.GetExtractionNameAndPath()))
 					{
 						throw new InternalErrorException("Could not initialize BarcodeXpress, are all of the correct files on this PC?");
@@ -948,7 +948,7 @@ namespace Drarivan.BarcodeXpressSdk
 				}
 				catch (Exception e)
 				{
-					Interlocked.Decrement(ref _Instance);
+					Interlocked.Decrement(ref instanceCount);
 					throw e;
 				}
 			}
@@ -981,7 +981,7 @@ namespace Drarivan.BarcodeXpressSdk
 			{
 				if (workerDllLoaded == true)
 				{
-					if (Interlocked.Decrement(ref _Instance) == 0)
+					if (Interlocked.Decrement(ref instanceCount) == 0)
 					{
 						workerLoader.WorkerLoaderTerminate();
 						workerDllLoaded = false;
