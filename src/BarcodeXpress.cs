@@ -16,7 +16,6 @@ namespace Drarivan.BarcodeXpressSdk
         private const string barcodeXpressVersion = "BarcodeXpress14";
         private Licensing licensing;
         internal IntPtr BarcodeId;
-        private IntPtr pBarcodeId;
         private IntPtr WorkspaceId;
         internal WorkerImports.DesignRunProc ptrDesignRun;
         public BarcodeXpress() : this(null)
@@ -32,8 +31,7 @@ namespace Drarivan.BarcodeXpressSdk
             {
                 ErrorHandler.HandleBarcodeError(result);
             }
-            result = WorkerImports.WorkerInitializeBarcode(WorkspaceId, out pBarcodeId);
-            BarcodeId = pBarcodeId;
+            result = WorkerImports.WorkerInitializeBarcode(WorkspaceId, out BarcodeId);
             if (result != 0)
             {
                 ErrorHandler.HandleBarcodeError(result);

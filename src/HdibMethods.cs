@@ -165,7 +165,7 @@ namespace Drarivan.HdibMethods
             object results = null;
             try
             {
-                results = op((System.IntPtr)hdib);
+                results = op(hdib);
             }
             finally
             {

@@ -152,8 +152,8 @@ namespace Drarivan.BarcodeXpressSdk {
 
                     bitsperpixel = 1;
                     // Check for white on black.
-                    Color c1 = (Color)bitmap.Palette.Entries.GetValue(0);
-                    Color c2 = (Color)bitmap.Palette.Entries.GetValue(1);
+                    Color c1 = bitmap.Palette.Entries[0];
+                    Color c2 = bitmap.Palette.Entries[1];
 
                     if (c1.GetBrightness() > c2.GetBrightness())
                     {
@@ -361,9 +361,9 @@ namespace Drarivan.BarcodeXpressSdk {
                 return results;
             }
             // Assume object is an HDIB.
-            return Drarivan.HdibMethods.HdibMethods.ApplyTo<Result[]>(new Drarivan.HdibMethods.HdibMethods.ApplyFunc<IntPtr, Result[]>((IntPtr x) => {
+            return Drarivan.HdibMethods.HdibMethods.ApplyTo<Result[]>((IntPtr x) => {
                 return this.Analyze(x);
-            }), Target);
+            }, Target);
         }
         /*!
           \brief  Sets or retrieves whether the checksum is appended.
@@ -460,7 +460,7 @@ namespace Drarivan.BarcodeXpressSdk {
             {
                 int result = 0;
 
-                result = WorkerImports.WorkerSetInkColor(BarcodeId, Convert.ToInt32((object)value));
+                result = WorkerImports.WorkerSetInkColor(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
                     ErrorHandler.HandleBarcodeError(result, 0);
@@ -519,7 +519,7 @@ namespace Drarivan.BarcodeXpressSdk {
             {
                 int result = 0;
 
-                result = WorkerImports.WorkerSetOrientation(BarcodeId, Convert.ToInt32((object)value));
+                result = WorkerImports.WorkerSetOrientation(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
                     ErrorHandler.HandleBarcodeError(result, 0);
@@ -925,7 +925,7 @@ namespace Drarivan.BarcodeXpressSdk {
             {
                 int result = 0;
 
-                result = WorkerImports.WorkerSetAustralianPostCustomDecodeMode(BarcodeId, Convert.ToInt32((object)value));
+                result = WorkerImports.WorkerSetAustralianPostCustomDecodeMode(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
                     ErrorHandler.HandleBarcodeError(result, 0);

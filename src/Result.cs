@@ -156,7 +156,7 @@ namespace Drarivan.BarcodeXpressSdk
                  int tempw = 0;
                  int temph = 0;
  
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultArea.Invoke(BarcodeId, index, out tempx, out tempy, out tempw, out temph);
+                 err = WorkerImports.WorkerGetResultArea(BarcodeId, index, out tempx, out tempy, out tempw, out temph);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
@@ -166,7 +166,7 @@ namespace Drarivan.BarcodeXpressSdk
                  {
                      int p1x = 0;
                      int p1y = 0;
-                     err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultPoint1.Invoke(BarcodeId, index, out p1x, out p1y);
+                     err = WorkerImports.WorkerGetResultPoint1(BarcodeId, index, out p1x, out p1y);
                      if (err != 0)
                      {
                          ErrorHandler.HandleBarcodeError(err, 0);
@@ -177,7 +177,7 @@ namespace Drarivan.BarcodeXpressSdk
                  {
                      int p2x = 0;
                      int p2y = 0;
-                     err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultPoint2.Invoke(BarcodeId, index, out p2x, out p2y);
+                     err = WorkerImports.WorkerGetResultPoint2(BarcodeId, index, out p2x, out p2y);
                      if (err != 0)
                      {
                          ErrorHandler.HandleBarcodeError(err, 0);
@@ -188,7 +188,7 @@ namespace Drarivan.BarcodeXpressSdk
                  {
                      int p3x = 0;
                      int p3y = 0;
-                     err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultPoint3.Invoke(BarcodeId, index, out p3x, out p3y);
+                     err = WorkerImports.WorkerGetResultPoint3(BarcodeId, index, out p3x, out p3y);
                      if (err != 0)
                      {
                          ErrorHandler.HandleBarcodeError(err, 0);
@@ -199,7 +199,7 @@ namespace Drarivan.BarcodeXpressSdk
                  {
                      int p4x = 0;
                      int p4y = 0;
-                     err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultPoint4.Invoke(BarcodeId, index, out p4x, out p4y);
+                     err = WorkerImports.WorkerGetResultPoint4(BarcodeId, index, out p4x, out p4y);
                      if (err != 0)
                      {
                          ErrorHandler.HandleBarcodeError(err, 0);
@@ -207,34 +207,34 @@ namespace Drarivan.BarcodeXpressSdk
                      p4 = new Point(p4x, p4y);
                  }
  
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultSkew.Invoke(BarcodeId, index, out skew);
+                 err = WorkerImports.WorkerGetResultSkew(BarcodeId, index, out skew);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
                  }
  
  
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultConfidence.Invoke(BarcodeId, index, out confidence);
+                 err = WorkerImports.WorkerGetResultConfidence(BarcodeId, index, out confidence);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
                  }
  
                  int csum = 0;
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultValidCheckSum.Invoke(BarcodeId, index, out csum);
+                 err = WorkerImports.WorkerGetResultValidCheckSum(BarcodeId, index, out csum);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
                  }
                  validCheckSum = (csum != 0);
  
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultNumberCheckSumChars.Invoke(BarcodeId, index, out numberCheckSumChars);
+                 err = WorkerImports.WorkerGetResultNumberCheckSumChars(BarcodeId, index, out numberCheckSumChars);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
                  }
  
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultLength.Invoke(BarcodeId, index, out length);
+                 err = WorkerImports.WorkerGetResultLength(BarcodeId, index, out length);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
@@ -242,7 +242,7 @@ namespace Drarivan.BarcodeXpressSdk
  
                  //    Readable value (string)
                  IntPtr unmgd_value;
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultValue.Invoke(BarcodeId, index, out unmgd_value);
+                 err = WorkerImports.WorkerGetResultValue(BarcodeId, index, out unmgd_value);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
@@ -253,7 +253,7 @@ namespace Drarivan.BarcodeXpressSdk
                  for (int i = 0; i < length; i++)
                  {
                      char curchardata;
-                     err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultData.Invoke(BarcodeId, index, i, out curchardata);
+                     err = WorkerImports.WorkerGetResultData(BarcodeId, index, i, out curchardata);
                      barcodeData.SetValue(curchardata, i);
                  }
                  if (err != 0)
@@ -265,7 +265,7 @@ namespace Drarivan.BarcodeXpressSdk
                  for (int i = 0; i < length; i++)
                  {
                      byte curbytedata;
-                     err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultDataAsByte.Invoke(BarcodeId, index, i, out curbytedata);
+                     err = WorkerImports.WorkerGetResultDataAsByte(BarcodeId, index, i, out curbytedata);
                      if (err == 0)
                      {
                          barcodeDataAsByte.SetValue(curbytedata, i);
@@ -278,7 +278,7 @@ namespace Drarivan.BarcodeXpressSdk
  
                  //    Symbology name
                  IntPtr unmgd_name;
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultName.Invoke(BarcodeId, index, out unmgd_name);
+                 err = WorkerImports.WorkerGetResultName(BarcodeId, index, out unmgd_name);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
@@ -287,93 +287,93 @@ namespace Drarivan.BarcodeXpressSdk
  
                  //    Integer type value, mapped to a BarcodeType
                  Int64 type = 0L;
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultType.Invoke(BarcodeId, index, out type);
+                 err = WorkerImports.WorkerGetResultType(BarcodeId, index, out type);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
                  }
                  switch (type)
                  {
-                     case (Int64)(2147483648U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.UPU4StateBarcode;
+                     case 2147483648: barcodeType = BarcodeType.UPU4StateBarcode;
                          break;
-                     case (Int64)(4294967296U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.MicroPDF417Barcode;
+                     case 4294967296: barcodeType = BarcodeType.MicroPDF417Barcode;
                          break;
-                     case (Int64)(8589934592U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.PlanetBarcode;
+                     case 8589934592: barcodeType = BarcodeType.PlanetBarcode;
                          break;
-                     case (Int64)(17179869184U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.MicroQRBarcode;
+                     case 17179869184: barcodeType = BarcodeType.MicroQRBarcode;
                          break;
-                     case (Int64)(1073741824U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.GS1DataBarBarcode;
+                     case 1073741824: barcodeType = BarcodeType.GS1DataBarBarcode;
                          break;
-                     case (Int64)(536870912U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.AztecBarcode;
+                     case 536870912: barcodeType = BarcodeType.AztecBarcode;
                          break;
-                     case (Int64)(134217728U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.RoyalPost4StateBarcode;
+                     case 134217728: barcodeType = BarcodeType.RoyalPost4StateBarcode;
                          break;
-                     case (Int64)(268435456U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.AustralianPost4StateBarcode;
+                     case 268435456: barcodeType = BarcodeType.AustralianPost4StateBarcode;
                          break;
-                     case (Int64)(4194304U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.DataMatrixBarcode;
+                     case 4194304: barcodeType = BarcodeType.DataMatrixBarcode;
                          break;
-                     case (Int64)(262144U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.EAN128Barcode;
+                     case 262144: barcodeType = BarcodeType.EAN128Barcode;
                          break;
-                     case (Int64)(131072U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Add2Barcode;
+                     case 131072: barcodeType = BarcodeType.Add2Barcode;
                          break;
-                     case (Int64)(65536U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Add5Barcode;
+                     case 65536: barcodeType = BarcodeType.Add5Barcode;
                          break;
-                     case (Int64)(32768U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.UPCEBarcode;
+                     case 32768: barcodeType = BarcodeType.UPCEBarcode;
                          break;
-                     case (Int64)(16384U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.UPCABarcode;
+                     case 16384: barcodeType = BarcodeType.UPCABarcode;
                          break;
-                     case (Int64)(8192U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.EAN8Barcode;
+                     case 8192: barcodeType = BarcodeType.EAN8Barcode;
                          break;
-                     case (Int64)(4096U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.EAN13Barcode;
+                     case 4096: barcodeType = BarcodeType.EAN13Barcode;
                          break;
-                     case (Int64)(2048U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Code128Barcode;
+                     case 2048: barcodeType = BarcodeType.Code128Barcode;
                          break;
-                     case (Int64)(1024U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Code93Barcode;
+                     case 1024: barcodeType = BarcodeType.Code93Barcode;
                          break;
-                     case (Int64)(512U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.CodabarBarcode;
+                     case 512: barcodeType = BarcodeType.CodabarBarcode;
                          break;
-                     case (Int64)(256U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Code39Barcode;
+                     case 256: barcodeType = BarcodeType.Code39Barcode;
                          break;
-                     case (Int64)(128U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Code32Barcode;
+                     case 128: barcodeType = BarcodeType.Code32Barcode;
                          break;
-                     case (Int64)(64U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Matrix2of5Barcode;
+                     case 64: barcodeType = BarcodeType.Matrix2of5Barcode;
                          break;
-                     case (Int64)(32U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.BCDMatrixBarcode;
+                     case 32: barcodeType = BarcodeType.BCDMatrixBarcode;
                          break;
-                     case (Int64)(16U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Invert2of5Barcode;
+                     case 16: barcodeType = BarcodeType.Invert2of5Barcode;
                          break;
-                     case (Int64)(8U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.DataLogic2of5Barcode;
+                     case 8: barcodeType = BarcodeType.DataLogic2of5Barcode;
                          break;
-                     case (Int64)(4U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.IATA2of5Barcode;
+                     case 4: barcodeType = BarcodeType.IATA2of5Barcode;
                          break;
-                     case (Int64)(2U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Interleaved2of5Barcode;
+                     case 2: barcodeType = BarcodeType.Interleaved2of5Barcode;
                          break;
-                     case (Int64)(1U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Industry2of5Barcode;
+                     case 1: barcodeType = BarcodeType.Industry2of5Barcode;
                          break;
-                     case (Int64)(0U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.UnknownBarcode;
+                     case 0: barcodeType = BarcodeType.UnknownBarcode;
                          break;
-                     case (Int64)(67108864U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.IntelligentMailBarcode;
+                     case 67108864: barcodeType = BarcodeType.IntelligentMailBarcode;
                          break;
-                     case (Int64)(33554432U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.QRCodeBarcode;
+                     case 33554432: barcodeType = BarcodeType.QRCodeBarcode;
                          break;
-                     case (Int64)(524288U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.PatchCodeBarcode;
+                     case 524288: barcodeType = BarcodeType.PatchCodeBarcode;
                          break;
-                     case (Int64)(1048576U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.PostNetBarcode;
+                     case 1048576: barcodeType = BarcodeType.PostNetBarcode;
                          break;
-                     case (Int64)(2097152U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.PDF417Barcode;
+                     case 2097152: barcodeType = BarcodeType.PDF417Barcode;
                          break;
-                     case (Int64)(16777216U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Code93ExtendedBarcode;
+                     case 16777216: barcodeType = BarcodeType.Code93ExtendedBarcode;
                          break;
-                     case (Int64)(8388608U): barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.Code39ExtendedBarcode;
+                     case 8388608: barcodeType = BarcodeType.Code39ExtendedBarcode;
                          break;
-                     default: barcodeType = Drarivan.BarcodeXpressSdk.BarcodeType.UnknownBarcode;
+                     default: barcodeType = BarcodeType.UnknownBarcode;
                          break;
                  }
  
  
                  int tempLength = 0;
                  // Should return the number of elements in modetransition
-                 err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultModeTransitionLength.Invoke(BarcodeId, index, out tempLength);
+                 err = WorkerImports.WorkerGetResultModeTransitionLength(BarcodeId, index, out tempLength);
                  if (err != 0)
                  {
                      ErrorHandler.HandleBarcodeError(err, 0);
@@ -382,7 +382,7 @@ namespace Drarivan.BarcodeXpressSdk
                  for (int i = 0; i < tempLength; i++)
                  {
                      int modetransitionindex, tempmodetransitiontype;
-                     err = Drarivan.BarcodeXpressSdk.WorkerImports.WorkerGetResultModeTransition.Invoke(BarcodeId, index, i, out modetransitionindex, out tempmodetransitiontype);
+                     err = WorkerImports.WorkerGetResultModeTransition(BarcodeId, index, i, out modetransitionindex, out tempmodetransitiontype);
                      if (err != 0)
                      {
                          ErrorHandler.HandleBarcodeError(err, 0);

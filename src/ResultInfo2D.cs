@@ -73,35 +73,35 @@ namespace Drarivan.BarcodeXpressSdk
             // Pull ResultInfo2D blob information.
             int status = (int)BarcodeStatus.Status_OK;
 
-            status = (int)WorkerImports.WorkerGetResult2DRowsDetected(BarcodeId, index, out rowsDetected);
+            status = WorkerImports.WorkerGetResult2DRowsDetected(BarcodeId, index, out rowsDetected);
             if (status != (int)BarcodeStatus.Status_OK)
             {
                 ErrorHandler.HandleBarcodeError(status, 0);
             }
 
 
-            status = (int)WorkerImports.WorkerGetResult2DColumnsDetected(BarcodeId, index, out columnsDetected);
+            status = WorkerImports.WorkerGetResult2DColumnsDetected(BarcodeId, index, out columnsDetected);
             if (status != (int)BarcodeStatus.Status_OK)
             {
                 ErrorHandler.HandleBarcodeError(status, 0);
             }
 
 
-            status = (int)WorkerImports.WorkerGetResult2DRows(BarcodeId, index, out rows);
+            status = WorkerImports.WorkerGetResult2DRows(BarcodeId, index, out rows);
             if (status != (int)BarcodeStatus.Status_OK)
             {
                 ErrorHandler.HandleBarcodeError(status, 0);
             }
 
 
-            status = (int)WorkerImports.WorkerGetResult2DColumns(BarcodeId, index, out columns);
+            status = WorkerImports.WorkerGetResult2DColumns(BarcodeId, index, out columns);
             if (status != (int)BarcodeStatus.Status_OK)
             {
                 ErrorHandler.HandleBarcodeError(status, 0);
             }
 
 
-            status = (int)WorkerImports.WorkerGetResult2DErrorCorrectionLevel(BarcodeId, index, out errorCorrectionLevel);
+            status = WorkerImports.WorkerGetResult2DErrorCorrectionLevel(BarcodeId, index, out errorCorrectionLevel);
             if (status != (int)BarcodeStatus.Status_OK)
             {
                 ErrorHandler.HandleBarcodeError(status, 0);

@@ -32,7 +32,6 @@ namespace Drarivan.BarcodeXpressSdk
 			public void CleanUpNativeData(IntPtr pNativeData)
 			{
 				Marshal.FreeHGlobal(pNativeData);
-				pNativeData = (IntPtr)0;
 			}
 
 			public int GetNativeDataSize()
@@ -44,7 +43,7 @@ namespace Drarivan.BarcodeXpressSdk
 			{
 				if (!(ManagedObj is String))
 				{
-					return (IntPtr)0;
+					return IntPtr.Zero;
 				}
 
 				if (NativeOS.IsLinux)
