@@ -172,7 +172,7 @@ namespace Drarivan.BarcodeXpressSdk {
 
                     break;
                 default:
-                    ErrorHandler.HandleBarcodeError(9003, 0);
+                    ErrorHandler.HandleBarcodeError(9003, IntPtr.Zero);
                     return new Result[0];
             }
             // Lock bitmap into memory, and get a copy of the bitmaps data.
@@ -377,7 +377,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetAppendCheckSum(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get
@@ -388,7 +388,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetAppendCheckSum(BarcodeId, out appendCheckSum);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return Convert.ToBoolean(appendCheckSum);
             }
@@ -405,7 +405,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetMaximumBarcodes(BarcodeId, value);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get
@@ -416,7 +416,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetMaximumBarcodes(BarcodeId, out maximumBarcodes);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return maximumBarcodes;
             }
@@ -434,7 +434,7 @@ namespace Drarivan.BarcodeXpressSdk {
                result = WorkerImports.WorkerSetMinimumBarcodeSize(BarcodeId, value);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get
@@ -445,7 +445,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetMinimumBarcodeSize(BarcodeId, out minimumBarcodeSize);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return minimumBarcodeSize;
             }
@@ -463,7 +463,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetInkColor(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get
@@ -474,7 +474,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetInkColor(BarcodeId, out inkColor);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return (InkColorInfo)inkColor;
             }
@@ -492,7 +492,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetIncludeControlCharacters(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
 
             }
@@ -504,7 +504,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetIncludeControlCharacters(BarcodeId, out includeControlCharacters);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return Convert.ToBoolean(includeControlCharacters);
             }
@@ -522,7 +522,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetOrientation(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
 
             }
@@ -534,7 +534,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetOrientation(BarcodeId, out orientation);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return (OrientationInfo)orientation;
             }
@@ -552,7 +552,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetReturnPossibleBarcodes(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get
@@ -563,7 +563,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetReturnPossibleBarcodes(BarcodeId, out PossibleBarcodes);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return Convert.ToBoolean(PossibleBarcodes);
             }
@@ -582,7 +582,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetArea(BarcodeId, value.X, value.Y, value.Width, value.Height);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get
@@ -596,7 +596,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetArea(BarcodeId, out Left, out Top, out iwidth, out iheight);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return new Rectangle(Left, Top, iwidth, iheight);
 
@@ -612,7 +612,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 long l_BarcodeTypes = 0;
 
                 if (value == null) {
-                    ErrorHandler.HandleBarcodeError(9001, 0);
+                    ErrorHandler.HandleBarcodeError(9001, IntPtr.Zero);
                     return;
                 }
                 int count = value.GetLength(0);
@@ -729,7 +729,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetBarcodeTypes(BarcodeId, l_BarcodeTypes);
 
                 if (result != (int)BarcodeStatus.Status_OK) {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get {
@@ -740,7 +740,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetBarcodeTypes(BarcodeId, out l_BarcodeTypes);
 
                 if (result != (int)BarcodeStatus.Status_OK) {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 Array types = new BarcodeType[64];
 
@@ -928,7 +928,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetAustralianPostCustomDecodeMode(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
 
             }
@@ -940,7 +940,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetAustralianPostCustomDecodeMode(BarcodeId, out australianPostCustomDecodeMode);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return (AustralianPostCustomDecodeType)australianPostCustomDecodeMode;
             }
@@ -958,7 +958,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetRoyalMailVariableLengthDecoding(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get
@@ -969,7 +969,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetRoyalMailVariableLengthDecoding(BarcodeId, out royalMailVariableLength);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return Convert.ToBoolean(royalMailVariableLength);
             }
@@ -987,7 +987,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetTraceDistance(BarcodeId, value);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get
@@ -998,7 +998,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetTraceDistance(BarcodeId, out traceDistance);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return traceDistance;
             }
@@ -1015,7 +1015,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetGrayscaleProcessing(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
 
             }
@@ -1027,7 +1027,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetGrayscaleProcessing(BarcodeId, out grayscaleProcessing);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return Convert.ToBoolean(grayscaleProcessing);
             }
@@ -1044,7 +1044,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetAdditionalReadingPass(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
 
             }
@@ -1056,7 +1056,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetAdditionalReadingPass(BarcodeId, out additionalReadingPass);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return Convert.ToBoolean(additionalReadingPass);
             }
@@ -1074,7 +1074,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerSetCode39StartStopPatternsAreMandatory(BarcodeId, Convert.ToInt32(value));
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
             }
             get
@@ -1085,7 +1085,7 @@ namespace Drarivan.BarcodeXpressSdk {
                 result = WorkerImports.WorkerGetCode39StartStopPatternsAreMandatory(BarcodeId, out code39);
                 if (result != (int)BarcodeStatus.Status_OK)
                 {
-                    ErrorHandler.HandleBarcodeError(result, 0);
+                    ErrorHandler.HandleBarcodeError(result, IntPtr.Zero);
                 }
                 return Convert.ToBoolean(code39);
             }

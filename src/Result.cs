@@ -159,7 +159,7 @@ namespace Drarivan.BarcodeXpressSdk
                  err = WorkerImports.WorkerGetResultArea(BarcodeId, index, out tempx, out tempy, out tempw, out temph);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
                  area = new Rectangle(tempx, tempy, tempw, temph);
  
@@ -169,7 +169,7 @@ namespace Drarivan.BarcodeXpressSdk
                      err = WorkerImports.WorkerGetResultPoint1(BarcodeId, index, out p1x, out p1y);
                      if (err != 0)
                      {
-                         ErrorHandler.HandleBarcodeError(err, 0);
+                         ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                      }
                      p1 = new Point(p1x, p1y);
                  }
@@ -180,7 +180,7 @@ namespace Drarivan.BarcodeXpressSdk
                      err = WorkerImports.WorkerGetResultPoint2(BarcodeId, index, out p2x, out p2y);
                      if (err != 0)
                      {
-                         ErrorHandler.HandleBarcodeError(err, 0);
+                         ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                      }
                      p2 = new Point(p2x, p2y);
                  }
@@ -191,7 +191,7 @@ namespace Drarivan.BarcodeXpressSdk
                      err = WorkerImports.WorkerGetResultPoint3(BarcodeId, index, out p3x, out p3y);
                      if (err != 0)
                      {
-                         ErrorHandler.HandleBarcodeError(err, 0);
+                         ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                      }
                      p3 = new Point(p3x, p3y);
                  }
@@ -202,7 +202,7 @@ namespace Drarivan.BarcodeXpressSdk
                      err = WorkerImports.WorkerGetResultPoint4(BarcodeId, index, out p4x, out p4y);
                      if (err != 0)
                      {
-                         ErrorHandler.HandleBarcodeError(err, 0);
+                         ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                      }
                      p4 = new Point(p4x, p4y);
                  }
@@ -210,34 +210,34 @@ namespace Drarivan.BarcodeXpressSdk
                  err = WorkerImports.WorkerGetResultSkew(BarcodeId, index, out skew);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
  
  
                  err = WorkerImports.WorkerGetResultConfidence(BarcodeId, index, out confidence);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
  
                  int csum = 0;
                  err = WorkerImports.WorkerGetResultValidCheckSum(BarcodeId, index, out csum);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
                  validCheckSum = (csum != 0);
  
                  err = WorkerImports.WorkerGetResultNumberCheckSumChars(BarcodeId, index, out numberCheckSumChars);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
  
                  err = WorkerImports.WorkerGetResultLength(BarcodeId, index, out length);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
  
                  //    Readable value (string)
@@ -245,7 +245,7 @@ namespace Drarivan.BarcodeXpressSdk
                  err = WorkerImports.WorkerGetResultValue(BarcodeId, index, out unmgd_value);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
                  barcodeValue = Marshal.PtrToStringAnsi(unmgd_value);
  
@@ -258,7 +258,7 @@ namespace Drarivan.BarcodeXpressSdk
                  }
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
  
                  barcodeDataAsByte = new byte[length];
@@ -272,7 +272,7 @@ namespace Drarivan.BarcodeXpressSdk
                      }
                      else
                      {
-                         ErrorHandler.HandleBarcodeError(err, 0);
+                         ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                      }
                  }
  
@@ -281,7 +281,7 @@ namespace Drarivan.BarcodeXpressSdk
                  err = WorkerImports.WorkerGetResultName(BarcodeId, index, out unmgd_name);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
                  barcodeName = Marshal.PtrToStringAnsi(unmgd_name);
  
@@ -290,7 +290,7 @@ namespace Drarivan.BarcodeXpressSdk
                  err = WorkerImports.WorkerGetResultType(BarcodeId, index, out type);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
                  switch (type)
                  {
@@ -376,7 +376,7 @@ namespace Drarivan.BarcodeXpressSdk
                  err = WorkerImports.WorkerGetResultModeTransitionLength(BarcodeId, index, out tempLength);
                  if (err != 0)
                  {
-                     ErrorHandler.HandleBarcodeError(err, 0);
+                     ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                  }
                  List<ModeTransition> templist = new List<ModeTransition>();
                  for (int i = 0; i < tempLength; i++)
@@ -385,7 +385,7 @@ namespace Drarivan.BarcodeXpressSdk
                      err = WorkerImports.WorkerGetResultModeTransition(BarcodeId, index, i, out modetransitionindex, out tempmodetransitiontype);
                      if (err != 0)
                      {
-                         ErrorHandler.HandleBarcodeError(err, 0);
+                         ErrorHandler.HandleBarcodeError(err, IntPtr.Zero);
                      }
                      ModeTransition temp = new ModeTransition();
                      temp.Index = modetransitionindex;

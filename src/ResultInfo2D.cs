@@ -76,35 +76,35 @@ namespace Drarivan.BarcodeXpressSdk
             status = WorkerImports.WorkerGetResult2DRowsDetected(BarcodeId, index, out rowsDetected);
             if (status != (int)BarcodeStatus.Status_OK)
             {
-                ErrorHandler.HandleBarcodeError(status, 0);
+                ErrorHandler.HandleBarcodeError(status, IntPtr.Zero);
             }
 
 
             status = WorkerImports.WorkerGetResult2DColumnsDetected(BarcodeId, index, out columnsDetected);
             if (status != (int)BarcodeStatus.Status_OK)
             {
-                ErrorHandler.HandleBarcodeError(status, 0);
+                ErrorHandler.HandleBarcodeError(status, IntPtr.Zero);
             }
 
 
             status = WorkerImports.WorkerGetResult2DRows(BarcodeId, index, out rows);
             if (status != (int)BarcodeStatus.Status_OK)
             {
-                ErrorHandler.HandleBarcodeError(status, 0);
+                ErrorHandler.HandleBarcodeError(status, IntPtr.Zero);
             }
 
 
             status = WorkerImports.WorkerGetResult2DColumns(BarcodeId, index, out columns);
             if (status != (int)BarcodeStatus.Status_OK)
             {
-                ErrorHandler.HandleBarcodeError(status, 0);
+                ErrorHandler.HandleBarcodeError(status, IntPtr.Zero);
             }
 
 
             status = WorkerImports.WorkerGetResult2DErrorCorrectionLevel(BarcodeId, index, out errorCorrectionLevel);
             if (status != (int)BarcodeStatus.Status_OK)
             {
-                ErrorHandler.HandleBarcodeError(status, 0);
+                ErrorHandler.HandleBarcodeError(status, IntPtr.Zero);
             }
 
             return BarcodeStatus.Status_OK;
